@@ -1,0 +1,9 @@
+using System.Windows;
+
+namespace jp.torlatix.app.eden.setting
+{
+	public enum FontFor
+	{
+		Editor,
+	}
+}

@@ -1,0 +1,50 @@
+using System;
+using System.Collections.Generic;
+using jp.torlatix.sql;
+
+namespace jp.torlatix.app.eden
+{
+    public class ConnectionInfo
+    {
+        public string ConnectFor { get; set; }
+
+        public bool isODBC { get; set; }
+
+        public Driver Driver { get; set; }
+        public IDictionary<string, string> ParameterMap { get; set; }
+
+        public ConnectionInfo()
+        {
+            this.ConnectFor = "";
+        }
+        public ConnectionInfo(string ConnectFor) : this()
+        {
+            this.ConnectFor = ConnectFor;
+        }
+
+        public override bool Equals(object obj)
+        {
+            if (object.ReferenceEquals(this, obj))
+            {
+                return true;
+            }
+
+            if ( !(obj is ConnectionInfo))
+            {
+                return false;
+            }
+            var other = (ConnectionInfo)obj;
+
+            if ( this.ConnectFor == other.ConnectFor && this.ParameterMap.Equals( other.ParameterMap))
+            {
+                return true;
+            }
+            return false;
+        }
+
+        public override int GetHashCode()
+        {
+            return (ConnectFor).GetHashCode() + (ParameterMap).GetHashCode();
+        }
+    }
+}
