@@ -1,7 +1,5 @@
-using jp.torlatix.app.eden.app;
 using jp.torlatix.app.eden.setting;
 using jp.torlatix.ex;
-using jp.torlatix.gui;
 using jp.torlatix.sql;
 using System;
 using System.Collections.Generic;

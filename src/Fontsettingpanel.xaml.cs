@@ -1,5 +1,4 @@
 using jp.torlatix.app.eden.setting;
-using jp.torlatix.gui;
 using System;
 using System.Windows;
 using System.Windows.Controls;

@@ -12,6 +12,7 @@ using System.Windows.Input;
 using System.ComponentModel;
 using jp.torlatix.app.eden.ui;
 using jp.torlatix.sql;
+using Table = jp.torlatix.sql.Table;
 using jp.torlatix.ex;
 using jp.torlatix.app.eden.setting;
 using jp.torlatix.app.eden.command;

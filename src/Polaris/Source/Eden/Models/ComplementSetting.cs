@@ -19,7 +19,7 @@ namespace jp.torlatix.app.eden.setting {
         ComplementSet Set = new ComplementSet() {
           Name = Iter.Name,
           DefaultSelectionType = Iter.DefaultSelectionType,
-          TypeList = new BindingList<string>(Iter.TypeList)
+          TypeList = new BindingList<string>(new List<string>(Iter.TypeList))
         };
         List.Add(Set);
       }

@@ -6,12 +6,10 @@ using System.IO;
 
 using System.Data.Common;
 
-using jp.torlatix.app.common;
 using jp.torlatix.app.eden.setting;
 
 using jp.torlatix.app.eden.command;
 
-using Azuki;
 
 
 namespace jp.torlatix.app.eden
