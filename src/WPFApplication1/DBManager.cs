@@ -658,7 +658,7 @@ namespace jp.torlatix.app.eden
 				}
 				else
 				{
-					foreach (var keys in params_)
+					foreach (var keys in connectionInfo.ParameterMap.Keys)
 					{
 						if (connectionInfo.ParameterMap.ContainsKey(keys))
 						{
@@ -1141,7 +1141,7 @@ namespace jp.torlatix.app.eden
 						}
 					}
 				}
-				var isNullable = (string)(nullableColumnName != null ? dataRow[nullableColumnName] : "");
+				var isNullable = (nullableColumnName != null ? dataRow[nullableColumnName] : "") as string ?? "";
 
 				result.Add(new Column()
 				{
