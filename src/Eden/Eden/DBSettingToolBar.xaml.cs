@@ -1,6 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
+using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Interop;
 
@@ -121,5 +122,19 @@ namespace jp.torlatix.app.eden
 
 	}
 
+	/// <summary>手動トランザクションを開始しているかをボタンの状態にします。</summary>
+	public class TransactionCheckedConverter : IMultiValueConverter
+	{
+		public object Convert(object[] value, System.Type targetType, object parameter, System.Globalization.CultureInfo culture)
+		{
+			return value[0] is DbTransaction;
+		}
+
+		public object[] ConvertBack(object value, System.Type[] targetType, object parameter, System.Globalization.CultureInfo culture)
+		{
+			//ボタンの状態からトランザクションは変えない。
+			return new object[] { Binding.DoNothing };
+		}
+	}
 
 }

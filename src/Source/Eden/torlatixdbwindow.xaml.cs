@@ -159,6 +159,16 @@ namespace jp.torlatix.app.eden
             binding4.Source = DBManagerList;
             binding4.Mode = BindingMode.OneWay;
             this.結果テーブルグリッド.SetBinding(ItemsControl.ItemsSourceProperty, binding4);
+
+            //トランザクション状態のバインディング（未接続時にボタンの値を設定されても外れないよう双方向）
+            Binding binding5 = new Binding("ActiveDB.Transaction");
+            binding5.Source = DBManagerList;
+            binding5.Mode = BindingMode.OneWay;
+            MultiBinding transactionBinding = new MultiBinding();
+            transactionBinding.Bindings.Add(binding5);
+            transactionBinding.Mode = BindingMode.TwoWay;
+            transactionBinding.Converter = new TransactionCheckedConverter();
+            DB接続設定ToolBar.TransactionButton.SetBinding(ToggleButton.IsCheckedProperty, transactionBinding);
         }
         #region 内部セットアップ
         //画面の設定を終えた後呼び出す

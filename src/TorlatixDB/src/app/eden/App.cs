@@ -19,6 +19,7 @@ namespace jp.torlatix.app.eden
     {
         public void start(object sender, StartupEventArgs e)
         {
+            DbProviderFactories.RegisterFactory("System.Data.Odbc", System.Data.Odbc.OdbcFactory.Instance);
             var execute_assembly = Assembly.GetExecutingAssembly();
             var version_info = System.Diagnostics.FileVersionInfo.GetVersionInfo(execute_assembly.Location);
             var root_folder = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + Path.DirectorySeparatorChar + version_info.CompanyName + Path.DirectorySeparatorChar + version_info.ProductName + Path.DirectorySeparatorChar;
