@@ -14,6 +14,7 @@ namespace jp.torlatix.app.eden.ui
         }
         private void 接続リスト_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
+            this.接続設定入力.Item = this.接続リスト.SelectedItem;
         }
     }
 }
