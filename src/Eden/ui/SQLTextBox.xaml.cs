@@ -84,6 +84,7 @@ namespace jp.torlatix.app.eden.ui
 			oldBL.ListChanged -= sqlTextBox.DBKeywordListUpdate;
 			BindingList<string> newBL = e.NewValue as BindingList<string>;
 			newBL.ListChanged += sqlTextBox.DBKeywordListUpdate;
+			sqlTextBox.DBKeywordListUpdate(newBL, null);
 		}
 		private void DBKeywordListUpdate(Object sender, ListChangedEventArgs e) {
 			BindingList<string> bl = sender as BindingList<string>;
@@ -108,6 +109,7 @@ namespace jp.torlatix.app.eden.ui
 			oldBL.ListChanged -= sqlTextBox.SchemaListUpdate;
 			BindingList<Schema> newBL = e.NewValue as BindingList<Schema> ;
 			newBL.ListChanged += sqlTextBox.SchemaListUpdate;
+			sqlTextBox.SchemaListUpdate(newBL, null);
 		}
 		private void SchemaListUpdate(Object sender, ListChangedEventArgs e) {
 			BindingList<Schema> bl = sender as BindingList<Schema>;
@@ -148,6 +150,7 @@ namespace jp.torlatix.app.eden.ui
 			oldBL.ListChanged -= sqlTextBox.ColumnListUpdate;
 			BindingList<Column> newBL = e.NewValue as BindingList<Column>;
 			newBL.ListChanged += sqlTextBox.ColumnListUpdate;
+			sqlTextBox.ColumnListUpdate(newBL, null);
 		}
 		private void ColumnListUpdate(Object sender, ListChangedEventArgs e) {
 			BindingList<Column> bl = sender as BindingList<Column>;
@@ -179,6 +182,7 @@ namespace jp.torlatix.app.eden.ui
 			oldBL.ListChanged -= sqlTextBox.DefaultSchemaColumnListUpdate;
 			BindingList<Column> newBL = e.NewValue as BindingList<Column>;
 			newBL.ListChanged += sqlTextBox.DefaultSchemaColumnListUpdate;
+			sqlTextBox.DefaultSchemaColumnListUpdate(newBL, null);
 		}
 		private void DefaultSchemaColumnListUpdate(Object sender, ListChangedEventArgs e) {
 			BindingList<Column> bl = sender as BindingList<Column>;
