@@ -35,16 +35,8 @@ done
 pg psql -qX -v ON_ERROR_STOP=1 -h "$tmp" -p "$port" -d postgres \
   -c "CREATE ROLE eden LOGIN PASSWORD 'eden_pw'" -c "CREATE DATABASE eden OWNER eden"
 
-# [eden] carries its login; [eden_login] takes UID/PWD from the connection string.
+# [eden_login] takes UID/PWD from the connection string, as the ODBC dialog stores them.
 cat > "$tmp/odbc.ini" <<INI
-[eden]
-Driver=PostgreSQL Unicode
-Servername=127.0.0.1
-Port=$port
-Database=eden
-Username=eden
-Password=eden_pw
-
 [eden_login]
 Driver=PostgreSQL Unicode
 Servername=127.0.0.1
