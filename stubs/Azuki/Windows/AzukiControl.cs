@@ -135,6 +135,20 @@ namespace Sgry.Azuki.Windows
 			base.OnKeyDown(e);
 		}
 
+		// Bound keys and typing keys are the editor's; other Ctrl and Alt keys go on to the host.
+		protected override bool IsInputKey(Keys keyData)
+		{
+			if (_keyBinds.ContainsKey(keyData))
+			{
+				return true;
+			}
+			if ((keyData & (Keys.Control | Keys.Alt)) != 0)
+			{
+				return false;
+			}
+			return base.IsInputKey(keyData);
+		}
+
 		protected override void OnKeyUp(KeyEventArgs e)
 		{
 			PullSelectionFromBox();
