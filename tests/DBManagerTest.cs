@@ -15,13 +15,13 @@ namespace jp.torlatix.app.eden.tests
 		private DBManager db;
 
 		// DBConnectODBCAssistDialog が作る形の接続情報：ドライバのInvariantは空、DSNとログインはParameterMap
-		private static ConnectionInfo odbcInfo()
+		private static ConnectionInfo odbcInfo(string dsn = "eden_login")
 		{
-			var info = new ConnectionInfo("eden_login");
+			var info = new ConnectionInfo(dsn);
 			info.Driver = new Driver();
 			info.ParameterMap = new Dictionary<string, string>
 			{
-				{ "UID", "eden" }, { "PWD", "eden_pw" }, { "Dsn", "eden_login" }, { "Driver", "" },
+				{ "UID", "eden" }, { "PWD", "eden_pw" }, { "Dsn", dsn }, { "Driver", "" },
 			};
 			return info;
 		}
@@ -73,6 +73,29 @@ namespace jp.torlatix.app.eden.tests
 			Assert.Contains("SELECT", db.KeywordList, StringComparer.OrdinalIgnoreCase);
 		}
 
+		// TABLE_SCHEM が NULL になるDB（SQLite）でもテーブルと列が並ぶ
+		[Fact]
+		public void refresh_lists_tables_and_columns_of_database_without_schemas()
+		{
+			var sqlite = new DBManager(odbcInfo("eden_sqlite"));
+			sqlite.connect();
+			try
+			{
+				sqlite.executeSQL("CREATE TABLE IF NOT EXISTS item (id integer PRIMARY KEY, name varchar(20))");
+				Assert.False(sqlite.ResultSet.isError, sqlite.ResultSet.Message);
+
+				sqlite.refreshSchemaList();
+				sqlite.refreshColumnList();
+
+				Assert.Contains(new Table() { Schema = "", Name = "item" }, sqlite.SchemaList.Single(s => s.Name == "").TableList);
+				Assert.Contains(new Column() { Schema = "", Table = "item", Name = "name" }, sqlite.ColumnList);
+			}
+			finally
+			{
+				sqlite.close();
+			}
+		}
+
 		[Fact]
 		public void executeSQL_select_renames_repeated_column()
 		{
@@ -97,12 +120,17 @@ namespace jp.torlatix.app.eden.tests
 		}
 
 		[Fact]
-		public void getColumnList_marks_primary_key()
+		public void getColumnList_marks_primary_key_also_inside_manual_transaction()
 		{
-			var columns = db.getColumnList(new Table() { Schema = "eden", Name = "item" });
+			var item = new Table() { Schema = "eden", Name = "item" };
+			var columns = db.getColumnList(item);
 
 			Assert.True(columns.Single(c => c.Name == "id").isPrimaryKey);
 			Assert.False(columns.Single(c => c.Name == "name").isPrimaryKey);
+
+			Assert.False(db.startManualTransaction().isError);
+			Assert.True(db.getColumnList(item).Single(c => c.Name == "id").isPrimaryKey);
+			db.rollbackManualTransaction();
 		}
 
 		[Fact]

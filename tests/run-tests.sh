@@ -5,7 +5,7 @@ cd "$(dirname "$0")/.."
 
 # Debian packages the tests need, installed only where missing.
 missing=()
-for p in postgresql odbc-postgresql unixodbc; do
+for p in postgresql odbc-postgresql unixodbc libsqliteodbc; do
   dpkg-query -W -f='${Status}' "$p" 2>/dev/null | grep -q 'ok installed' || missing+=("$p")
 done
 if ((${#missing[@]})); then
@@ -14,6 +14,8 @@ if ((${#missing[@]})); then
 fi
 grep -q '^\[PostgreSQL Unicode\]' /etc/odbcinst.ini 2>/dev/null ||
   odbcinst -i -d -f /usr/share/psqlodbc/odbcinst.ini.template
+grep -q '^\[SQLite3\]' /etc/odbcinst.ini 2>/dev/null ||
+  odbcinst -i -d -f /usr/share/sqliteodbc/unixodbc.ini
 
 pgbin=$(ls -d /usr/lib/postgresql/*/bin | sort -V | tail -n1)
 tmp=$(mktemp -d)
@@ -36,12 +38,17 @@ pg psql -qX -v ON_ERROR_STOP=1 -h "$tmp" -p "$port" -d postgres \
   -c "CREATE ROLE eden LOGIN PASSWORD 'eden_pw'" -c "CREATE DATABASE eden OWNER eden"
 
 # [eden_login] takes UID/PWD from the connection string, as the ODBC dialog stores them.
+# [eden_sqlite] is a database whose tables have no schema.
 cat > "$tmp/odbc.ini" <<INI
 [eden_login]
 Driver=PostgreSQL Unicode
 Servername=127.0.0.1
 Port=$port
 Database=eden
+
+[eden_sqlite]
+Driver=SQLite3
+Database=$tmp/eden.sqlite
 INI
 export ODBCINI=$tmp/odbc.ini
 

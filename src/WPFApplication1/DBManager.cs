@@ -882,7 +882,7 @@ namespace jp.torlatix.app.eden
 					string tableName;
 					foreach (DataRow row in schemaTable.Rows)
 					{
-						schemaName = (string)(schemaCName != null ? row[schemaCName] : "");
+						schemaName = (schemaCName != null ? row[schemaCName] : "") as string ?? "";
 						tableName = (string)(tableCName != null ? row[tableCName] : "");
 						if (!schemaMap.ContainsKey(schemaName))
 						{
@@ -1170,6 +1170,7 @@ namespace jp.torlatix.app.eden
 				foreach (var table in tables)
 				{
 					var command = Connection.CreateCommand();
+					command.Transaction = Transaction;
 					var owner = table.Schema;
 					var tableName = table.Name;
 					string name;

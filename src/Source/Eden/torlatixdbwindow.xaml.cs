@@ -632,7 +632,7 @@ namespace jp.torlatix.app.eden
         private void InfoGrid_SizeChanged(object sender, SizeChangedEventArgs e)
         {
             //縦幅が変化したときだけ第二列に追従させる
-            if (e.HeightChanged)
+            if (e.HeightChanged && e.PreviousSize.Height > 0)
             {
                 double hc = e.NewSize.Height / e.PreviousSize.Height;
                 this.InfoSectionTab.Height *= hc;
