@@ -30,8 +30,8 @@ namespace jp.torlatix.app.eden.ui
                 else
                 {
                     TorlatixDBSetting.getInstance().commit();
-                    EdenCommands.ConnectionSettingListChangedCommand.Execute(null, this.Owner);
                 }
+                EdenCommands.ConnectionSettingListChangedCommand.Execute(null, this.Owner);
             };
         }
 
