@@ -60,7 +60,7 @@ namespace jp.torlatix.app.eden.ui
         {
             var driver = this.DriverSelect.SelectedItem as Driver;
             var data = new List<EKeyValuePair<string, string>>();
-            if (driver == null)
+            if (driver == null || Item == null)
             {
                 this.ParameterMapInput.ItemsSource = data;
                 return;
@@ -102,6 +102,7 @@ namespace jp.torlatix.app.eden.ui
         /// <param name="e"></param>
         private void テスト接続ボタン_Click(object sender, RoutedEventArgs e)
         {
+            if (this.Item == null) return;
             var parameter = new Dictionary<string, string>();
             foreach (EKeyValuePair<string, string> param in this.ParameterMapInput.Items)
             {
@@ -142,6 +143,7 @@ namespace jp.torlatix.app.eden.ui
         /// <param name="e"></param>
         private void 反映ボタン_Click(object sender, RoutedEventArgs e)
         {
+            if (this.Item == null) return;
             //ConnectForが重複していた場合は改名。
             this.ConnectFor.Text = TorlatixDBSetting.getInstance().reviseConnectFor(this.ConnectFor.Text, this.Item);
 

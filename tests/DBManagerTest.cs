@@ -63,6 +63,7 @@ namespace jp.torlatix.app.eden.tests
 		{
 			db.refreshSchemaList();
 			db.refreshColumnList();
+			Assert.False(db.isLocked());
 
 			var schema = db.SchemaList.Single(s => s.Name == "eden");
 			Assert.Contains(new Table() { Schema = "eden", Name = "item" }, schema.TableList);
@@ -172,6 +173,9 @@ namespace jp.torlatix.app.eden.tests
 			container.add(first);
 			container.add(second);
 			Assert.Same(second, container.ActiveDB);
+			// 別々の辞書でも同じ接続先なら等しい
+			Assert.Equal(first.info, second.info);
+			Assert.Equal(first.info.GetHashCode(), second.info.GetHashCode());
 
 			container.remove(second);
 			Assert.Same(first, container.ActiveDB);

@@ -85,13 +85,15 @@ namespace jp.torlatix.app.eden.tests
 			highlighter.addEnclosure(CharClass.String, "'", "'");
 			highlighter.setKeywords(CharClass.Keyword, new[] { "SELECT", "FROM", "USER", "WHERE" }, true);
 			highlighter.setKeywords(CharClass.Entity, new[] { "user" });
-			doc.Text = "select * from user -- where\nwhere x = 'from'";
+			doc.Text = "select * from user, USER -- where\nwhere x = 'from'";
 
 			highlighter.Highlight(doc);
 
 			string text = doc.Text;
 			Assert.Equal(CharClass.Keyword, doc.GetCharClass(text.IndexOf("select")));
 			Assert.Equal(CharClass.Entity, doc.GetCharClass(text.IndexOf("user")));
+			// テーブル名は大文字小文字を区別する
+			Assert.Equal(CharClass.Keyword, doc.GetCharClass(text.IndexOf("USER")));
 			Assert.Equal(CharClass.Comment, doc.GetCharClass(text.IndexOf("where")));
 			Assert.Equal(CharClass.Keyword, doc.GetCharClass(text.LastIndexOf("where")));
 			Assert.Equal(CharClass.String, doc.GetCharClass(text.IndexOf("'from'") + 1));

@@ -19,6 +19,9 @@ namespace jp.torlatix.app.eden.tests
 			Assert.Equal(new[] { "接続", "補完", "フォント", "ODBC" }, tree.SettingNodeList.Select(node => node.Title));
 			Assert.Equal(new[] { "ConnectSettingPanel", "ComplementSettingPanel", "FontSettingPanel", "ODBCSettingPanel" },
 				tree.SettingNodeList.Select(node => node.View.Replace("jp.torlatix.app.eden.ui.", "")));
+			// TreeView が他の型と比べても例外にならない
+			Assert.False(tree.SettingNodeList[0].Equals(null));
+			Assert.False(tree.SettingNodeList[0].Equals("接続"));
 		}
 	}
 }

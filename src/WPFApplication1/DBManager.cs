@@ -461,9 +461,9 @@ namespace jp.torlatix.app.eden
 				if (result)
 				{
 					HandleLock.Release();
-					return true;
+					return false;
 				}
-				return false;
+				return true;
 			}
 		}
 

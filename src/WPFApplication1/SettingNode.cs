@@ -27,8 +27,8 @@ namespace jp.torlatix.app.eden.setting
 			{
 				return true;
 			}
-			var castObject = (SettingNode)obj;
-			if (this.ID == castObject.ID)
+			var castObject = obj as SettingNode;
+			if (castObject != null && this.ID == castObject.ID)
 			{
 				return true;
 			}

@@ -74,9 +74,10 @@ namespace jp.torlatix.app.eden
                 {
                     Row data = (Row)lv.Items[index];
                     var etor = data.Columns.GetEnumerator();
+                    int columnIndex = 0;
                     while (etor.MoveNext())
                     {
-                        if (etor.Current != data.Columns[0])
+                        if (columnIndex++ > 0)
                         {
                             sb.Append("\t");
                         }
@@ -527,9 +528,10 @@ namespace jp.torlatix.app.eden
                 }
                 else
                 {
-                    FileStream stream = fileInfo.Open(FileMode.Open, FileAccess.ReadWrite, FileShare.Read);
+                    FileStream stream = null;
                     try
                     {
+                        stream = fileInfo.Open(FileMode.Open, FileAccess.Read, FileShare.Read);
                         StreamReader reader = new StreamReader(stream);
                         inputStr = reader.ReadToEnd();
                         info.State = TabState.LinkedWithFile;
@@ -541,7 +543,10 @@ namespace jp.torlatix.app.eden
                     }
                     finally
                     {
-                        stream.Close();
+                        if (stream != null)
+                        {
+                            stream.Close();
+                        }
                     }
                 }
             }
@@ -849,9 +854,10 @@ namespace jp.torlatix.app.eden
             }
             if (flag)
             {
-                var stream = new StreamWriter(info.FileInfo.Open(FileMode.Create, FileAccess.Write));
+                StreamWriter stream = null;
                 try
                 {
+                    stream = new StreamWriter(info.FileInfo.Open(FileMode.Create, FileAccess.Write));
                     stream.Write(sqlEditor.Text);
                     stream.Flush();
                     info.State = TabState.LinkedWithFile;
@@ -866,7 +872,10 @@ namespace jp.torlatix.app.eden
                 }
                 finally
                 {
-                    stream.Close();
+                    if (stream != null)
+                    {
+                        stream.Close();
+                    }
                 }
 
 
@@ -962,7 +971,7 @@ namespace jp.torlatix.app.eden
         private void ConnectCommand_Executed(Object sender, ExecutedRoutedEventArgs e)
         {
             var db = e.Parameter as DBManager;
-            if (e.Parameter.GetType() == typeof(ConnectionInfo))
+            if (e.Parameter is ConnectionInfo)
             {
                 var info = (ConnectionInfo)e.Parameter;
                 db = new DBManager(info);

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using jp.torlatix.sql;
 
 namespace jp.torlatix.app.eden
@@ -35,7 +36,7 @@ namespace jp.torlatix.app.eden
             }
             var other = (ConnectionInfo)obj;
 
-            if ( this.ConnectFor == other.ConnectFor && this.ParameterMap.Equals( other.ParameterMap))
+            if ( this.ConnectFor == other.ConnectFor && this.ParameterMap.Count == other.ParameterMap.Count && !this.ParameterMap.Except( other.ParameterMap).Any())
             {
                 return true;
             }
@@ -44,7 +45,7 @@ namespace jp.torlatix.app.eden
 
         public override int GetHashCode()
         {
-            return (ConnectFor).GetHashCode() + (ParameterMap).GetHashCode();
+            return (ConnectFor).GetHashCode() + (ParameterMap).Count;
         }
     }
 }

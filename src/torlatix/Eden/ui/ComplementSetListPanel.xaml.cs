@@ -60,6 +60,10 @@ namespace jp.torlatix.app.eden.ui
 			BindingList<ComplementSet> list = TorlatixDBSetting.getInstance().ComplementSetting.RotateSetList;
 			
         	var selected = (ComplementSet) this.補完セットリスト.SelectedItem;
+			if ( selected == null)
+			{
+				return;
+			}
 
         	int index = this.補完セットリスト.SelectedIndex - 1;
 			if ( index < 0)
@@ -77,6 +81,10 @@ namespace jp.torlatix.app.eden.ui
 			BindingList<ComplementSet> list = TorlatixDBSetting.getInstance().ComplementSetting.RotateSetList;
 			
         	var selected = (ComplementSet) this.補完セットリスト.SelectedItem;
+			if ( selected == null)
+			{
+				return;
+			}
 
         	int index = this.補完セットリスト.SelectedIndex + 1;
 			if ( index > list.Count - 1)

@@ -39,6 +39,7 @@ namespace jp.torlatix.app.eden.ui
                 binding.Source = this;
                 Slider.SetBinding(Slider.ValueProperty, binding);
             }
+            SetValue(LabelListProperty, new ObservableCollection<SliderLabel>());
             LabelList.CollectionChanged += delegate(object sender, NotifyCollectionChangedEventArgs e)
             {
                 switch (e.Action)

@@ -44,7 +44,7 @@ namespace jp.torlatix.app.eden.azuki {
       DelegateHihlighter.ClearKeywords();
       foreach (CharClass Iter in ApplyOrderList) {
         if (KeywordMap.ContainsKey(Iter)) {
-          DelegateHihlighter.AddKeywordSet(KeywordMap[Iter], Iter, true);
+          DelegateHihlighter.AddKeywordSet(KeywordMap[Iter], Iter, IgnoreCaseMap[Iter]);
         }
       }
     }
