@@ -9,16 +9,12 @@ using System.Windows.Data;
 using System.Globalization;
 using System.Windows.Controls;
 
-using winform = System.Windows.Forms;
-
-using WFdraw = System.Drawing;
-
 namespace jp.torlatix.app.eden.setting {
   [XmlRoot("FontSetting")]
   public class FontSetting : IXmlSerializable, INotifyPropertyChanged {
     public FontFor For { get; set; }
-    private WFdraw.FontFamily _Family = null;
-    public WFdraw.FontFamily Family {
+    private System.Drawing.FontFamily _Family = null;
+    public System.Drawing.FontFamily Family {
       get { return _Family; }
       set { _Family = value; OnPropertyChanged("Family"); OnPropertyChanged("ForWinFormFont"); }
     }
@@ -40,7 +36,7 @@ namespace jp.torlatix.app.eden.setting {
       For = (FontFor)Enum.Parse(typeof(FontFor), reader.GetAttribute("For"));
       string Family = reader.GetAttribute("Family");
       if (Family != null) {
-        this.Family = new WFdraw.FontFamily(Family);
+        this.Family = new System.Drawing.FontFamily(Family);
       }
       string Size = reader.GetAttribute("Size");
       if (Size != null) {
@@ -70,11 +66,11 @@ namespace jp.torlatix.app.eden.setting {
       PropertyChanged(this, new PropertyChangedEventArgs(propertyName));
     }
   }
-  [ValueConversion(typeof(WFdraw.FontFamily), typeof(System.Windows.Media.FontFamily))]
+  [ValueConversion(typeof(System.Drawing.FontFamily), typeof(System.Windows.Media.FontFamily))]
   public class DrawingToMediaFontFamilyConverter : IValueConverter {
 
     public object Convert(object value, Type targetType, object parameter, CultureInfo culture) {
-      WFdraw.FontFamily WindowsFormsFont = (WFdraw.FontFamily)value;
+      System.Drawing.FontFamily WindowsFormsFont = (System.Drawing.FontFamily)value;
       if (WindowsFormsFont == null) {
         return new System.Windows.Media.FontFamily();
       }

@@ -4,8 +4,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Data;
-using SettingFont = System.Drawing.Font;
-using SettingFontFamily = System.Drawing.FontFamily;
 
 namespace jp.torlatix.app.eden.ui
 {
@@ -19,7 +17,7 @@ namespace jp.torlatix.app.eden.ui
             InitializeComponent();
 
             //フォントファミリーのコンボボックスを初期化
-            this.FontFamily入力.ItemsSource = SettingFontFamily.Families;
+            this.FontFamily入力.ItemsSource = System.Drawing.FontFamily.Families;
             this.FontFamily入力.SelectedItem = this.サンプルテキスト.FontFamily;
             var ffbinding = new Binding("Family");
             ffbinding.Source = TorlatixDBSetting.getInstance().FontMap[FontFor.Editor];
