@@ -38,7 +38,7 @@ namespace jp.torlatix.app.eden
 			{ 4, System.Data.IsolationLevel.Serializable },
 		};
 
-		private const string ODBCResisterPkeyPath = @"Software\ODBC\ODBC.INI\ODBC Data Sources\";
+		private const string ODBCDataSourcesKeyPath = @"Software\ODBC\ODBC.INI\ODBC Data Sources\";
 
 		private static string[] UserIDKeys = { "User ID", "UID", "Uid" };
 
@@ -539,7 +539,7 @@ namespace jp.torlatix.app.eden
 		{
 			var result = new List<ODBCSetting>();
 
-			var key = registryKey.OpenSubKey(ODBCResisterPkeyPath);
+			var key = registryKey.OpenSubKey(ODBCDataSourcesKeyPath);
 			if (key != null)
 			{
 				var KeyValues = key.GetValueNames();
@@ -600,20 +600,20 @@ namespace jp.torlatix.app.eden
 				//接続キャッシュの問題が発生する。
 				Connection = Factory.CreateConnection();
 				//現在のコネクション文字列の構成を把握しておく。
-				var params_ = new List<string>();
+				var builderKeys = new List<string>();
 				foreach (var k in cb.Keys)
 				{
 					var key = k.ToString();
-					params_.Add(key);
+					builderKeys.Add(key);
 				}
 				//ODBCとOLEで分ける
 				if (connectionInfo.isODBC)
 				{
-					foreach (var keys in params_)
+					foreach (var keys in builderKeys)
 					{
 						//現在のコネクションビルダの構成を確認して、
 						//接続先DB文字列のキーの名称を構築する。
-						if (params_.Contains("Dsn"))
+						if (builderKeys.Contains("Dsn"))
 						{
 							cb.Add("Dsn", connectionInfo.ConnectFor);
 							cb.Add("Uid", connectionInfo.ParameterMap["User ID"]);
@@ -621,36 +621,36 @@ namespace jp.torlatix.app.eden
 							cb.Add("Driver", connectionInfo.Driver.Name);
 						}
 
-						if (params_.Contains("Database"))
+						if (builderKeys.Contains("Database"))
 						{
 							cb.Add("Database", connectionInfo.ConnectFor);
 						}
-						else if (params_.Contains("Initial Catalog"))
+						else if (builderKeys.Contains("Initial Catalog"))
 						{
 							cb.Add("Initial Catalog", connectionInfo.ConnectFor);
 						}
-						else if (params_.Contains("Data Source"))
+						else if (builderKeys.Contains("Data Source"))
 						{
 							cb.Add("Data Source", connectionInfo.ConnectFor);
 						}
 
-						if (params_.Contains("User ID"))
+						if (builderKeys.Contains("User ID"))
 						{
 							cb.Add("User ID", connectionInfo.ParameterMap["User ID"]);
 						}
-						else if (params_.Contains("UID"))
+						else if (builderKeys.Contains("UID"))
 						{
 							cb.Add("UID", connectionInfo.ParameterMap["User ID"]);
 						}
-						if (params_.Contains("Password"))
+						if (builderKeys.Contains("Password"))
 						{
 							cb.Add("Password", connectionInfo.ParameterMap["Password"]);
 						}
-						else if (params_.Contains("PWD"))
+						else if (builderKeys.Contains("PWD"))
 						{
 							cb.Add("PWD", connectionInfo.ParameterMap["Password"]);
 						}
-						if (params_.Contains("Connect Timeout"))
+						if (builderKeys.Contains("Connect Timeout"))
 						{
 							cb.Add("Connect Timeout", "60");
 						}

@@ -38,23 +38,23 @@ namespace jp.torlatix.app.eden
             //表示欄の中身を取得
             if (sender is TreeViewItem)
             {
-                string clstr;
+                string clipboardText;
                 TreeViewItem tvi = (TreeViewItem)sender;
                 if (tvi.Header is Schema)
                 {
                     Schema schema = (Schema)tvi.Header;
-                    clstr = schema.Name;
+                    clipboardText = schema.Name;
                 }
                 else if (tvi.Header is Table)
                 {
                     Table table = (Table)tvi.Header;
-                    clstr = table.Name;
+                    clipboardText = table.Name;
                 }
                 else
                 {
                     return;
                 }
-                Clipboard.SetText(clstr);
+                Clipboard.SetText(clipboardText);
                 e.Handled = true;
                 return;
             }
@@ -73,15 +73,15 @@ namespace jp.torlatix.app.eden
                 foreach (int index in indexList)
                 {
                     Row data = (Row)lv.Items[index];
-                    var etor = data.Columns.GetEnumerator();
+                    var enumerator = data.Columns.GetEnumerator();
                     int columnIndex = 0;
-                    while (etor.MoveNext())
+                    while (enumerator.MoveNext())
                     {
                         if (columnIndex++ > 0)
                         {
                             sb.Append("\t");
                         }
-                        sb.Append(etor.Current);
+                        sb.Append(enumerator.Current);
                     }
                     sb.Append("\r\n");
                 }
@@ -141,32 +141,32 @@ namespace jp.torlatix.app.eden
 
             //分離レベルの設定のバインディング
             int value = TorlatixDBSetting.getInstance().IsolationLevel;
-            var binding2 = new Binding("IsolationLevel");
-            binding2.Source = TorlatixDBSetting.getInstance();
-            binding2.Mode = BindingMode.OneWayToSource;
+            var isolationLevelBinding = new Binding("IsolationLevel");
+            isolationLevelBinding.Source = TorlatixDBSetting.getInstance();
+            isolationLevelBinding.Mode = BindingMode.OneWayToSource;
 
             LabeledSlider slider = (LabeledSlider)DB接続設定ToolBar.TryFindResource("IsolationLevelSlider");
-            slider.SetBinding(LabeledSlider.SelectedValueProperty, binding2);
+            slider.SetBinding(LabeledSlider.SelectedValueProperty, isolationLevelBinding);
             slider.SelectedValue = value;
 
             //テーブル情報のバインディング
-            Binding binding3 = new Binding("ActiveDB.SchemaList");
-            binding3.Source = DBManagerList;
-            binding3.Mode = BindingMode.OneWay;
-            this.テーブル一覧表示欄.SetBinding(ItemsControl.ItemsSourceProperty, binding3);
+            Binding schemaListBinding = new Binding("ActiveDB.SchemaList");
+            schemaListBinding.Source = DBManagerList;
+            schemaListBinding.Mode = BindingMode.OneWay;
+            this.テーブル一覧表示欄.SetBinding(ItemsControl.ItemsSourceProperty, schemaListBinding);
 
             //結果欄のバインディング
-            Binding binding4 = new Binding("ActiveDB.ResultSet.Table");
-            binding4.Source = DBManagerList;
-            binding4.Mode = BindingMode.OneWay;
-            this.結果テーブルグリッド.SetBinding(ItemsControl.ItemsSourceProperty, binding4);
+            Binding resultTableBinding = new Binding("ActiveDB.ResultSet.Table");
+            resultTableBinding.Source = DBManagerList;
+            resultTableBinding.Mode = BindingMode.OneWay;
+            this.結果テーブルグリッド.SetBinding(ItemsControl.ItemsSourceProperty, resultTableBinding);
 
             //トランザクション状態のバインディング（未接続時にボタンの値を設定されても外れないよう双方向）
-            Binding binding5 = new Binding("ActiveDB.Transaction");
-            binding5.Source = DBManagerList;
-            binding5.Mode = BindingMode.OneWay;
+            Binding transactionStateBinding = new Binding("ActiveDB.Transaction");
+            transactionStateBinding.Source = DBManagerList;
+            transactionStateBinding.Mode = BindingMode.OneWay;
             MultiBinding transactionBinding = new MultiBinding();
-            transactionBinding.Bindings.Add(binding5);
+            transactionBinding.Bindings.Add(transactionStateBinding);
             transactionBinding.Mode = BindingMode.TwoWay;
             transactionBinding.Converter = new TransactionCheckedConverter();
             DB接続設定ToolBar.TransactionButton.SetBinding(ToggleButton.IsCheckedProperty, transactionBinding);
@@ -711,10 +711,10 @@ namespace jp.torlatix.app.eden
             bool isError = false;
             foreach (string st in spl)
             {
-                string st1 = st.Trim();
-                if (st1.Length > 1)
+                string sql = st.Trim();
+                if (sql.Length > 1)
                 {
-                    db.executeSQL(st1);
+                    db.executeSQL(sql);
                     if (db.ResultSet.isError)
                     {
                         isError = true;
@@ -789,9 +789,9 @@ namespace jp.torlatix.app.eden
             if (resultSet.isError)
             {
                 addConsole("実行に失敗しました。");
-                string e1 = resultSet.Message;
-                addConsole(e1);
-                this.addlineInfo(e1);
+                string errorMessage = resultSet.Message;
+                addConsole(errorMessage);
+                this.addlineInfo(errorMessage);
             }
             else
             {
@@ -806,12 +806,12 @@ namespace jp.torlatix.app.eden
                 }
                 addConsole(complateMessage);
                 this.addlineInfo(complateMessage);
-                int notNoDateRowCount = resultSet.Rows.Count;
+                int dataRowCount = resultSet.Rows.Count;
 
                 //自動切り替え
                 if (true == AutoSwitchResultButton.IsChecked && DBManagerList.ActiveDB == db)
                 {
-                    if (notNoDateRowCount >= 1)
+                    if (dataRowCount >= 1)
                     {
                         InfoSectionTab.SelectedIndex = 1;
                     }
@@ -1039,16 +1039,16 @@ namespace jp.torlatix.app.eden
         //内部的なメッセージをコンソールに流したいときのためのコマンド
         private void MessageCommand_Executed(Object sender, ExecutedRoutedEventArgs e)
         {
-            var lstr = e.Parameter as List<string>;
-            if (lstr == null)
+            var messageList = e.Parameter as List<string>;
+            if (messageList == null)
             {
                 return;
             }
-            if (lstr.Count >= 1)
+            if (messageList.Count >= 1)
             {
-                addlineInfo(lstr[0]);
+                addlineInfo(messageList[0]);
             }
-            foreach (string msg in lstr)
+            foreach (string msg in messageList)
             {
                 this.addConsole(msg);
             }

@@ -40,21 +40,21 @@ namespace jp.torlatix.app.eden.ui
         this.selectNext();
         return;
       }
-      FrameworkElement elem = this.補完候補ListBox.ItemContainerGenerator.ContainerFromItem(selectedItem) as FrameworkElement;
-      FrameworkElement elem2 = this.補完候補ListBox.InputHitTest(new System.Windows.Point(elem.ActualWidth / 2, elem.ActualHeight / 2)) as FrameworkElement;
-      int index1 = this.補完候補ListBox.Items.IndexOf(elem2.DataContext);
-      int index2 = -1;
+      FrameworkElement selectedElement = this.補完候補ListBox.ItemContainerGenerator.ContainerFromItem(selectedItem) as FrameworkElement;
+      FrameworkElement firstVisibleElement = this.補完候補ListBox.InputHitTest(new System.Windows.Point(selectedElement.ActualWidth / 2, selectedElement.ActualHeight / 2)) as FrameworkElement;
+      int firstVisibleIndex = this.補完候補ListBox.Items.IndexOf(firstVisibleElement.DataContext);
+      int lastVisibleIndex = -1;
       int i = 0;
-      while (index2 == -1)
+      while (lastVisibleIndex == -1)
       {
-        FrameworkElement elem3 = this.補完候補ListBox.InputHitTest(new System.Windows.Point(elem.ActualWidth / 2, this.補完候補ListBox.ActualHeight - elem.ActualHeight * (2 * i + 1) / 2)) as FrameworkElement;
-        if (elem3 != null)
+        FrameworkElement lastVisibleElement = this.補完候補ListBox.InputHitTest(new System.Windows.Point(selectedElement.ActualWidth / 2, this.補完候補ListBox.ActualHeight - selectedElement.ActualHeight * (2 * i + 1) / 2)) as FrameworkElement;
+        if (lastVisibleElement != null)
         {
-          index2 = this.補完候補ListBox.Items.IndexOf(elem3.DataContext);
+          lastVisibleIndex = this.補完候補ListBox.Items.IndexOf(lastVisibleElement.DataContext);
         }
         i++;
       }
-      int pageIndex = index2 - index1;
+      int pageIndex = lastVisibleIndex - firstVisibleIndex;
       if (this.補完候補ListBox.SelectedIndex == this.補完候補ListBox.Items.Count - 1)
       {
         this.補完候補ListBox.SelectedIndex = 0;
@@ -78,21 +78,21 @@ namespace jp.torlatix.app.eden.ui
         this.selectPrevious();
         return;
       }
-      FrameworkElement elem = this.補完候補ListBox.ItemContainerGenerator.ContainerFromItem(selectedItem) as FrameworkElement;
-      FrameworkElement elem2 = this.補完候補ListBox.InputHitTest(new System.Windows.Point(elem.ActualWidth / 2, elem.ActualHeight / 2)) as FrameworkElement;
-      int index1 = this.補完候補ListBox.Items.IndexOf(elem2.DataContext);
-      int index2 = -1;
+      FrameworkElement selectedElement = this.補完候補ListBox.ItemContainerGenerator.ContainerFromItem(selectedItem) as FrameworkElement;
+      FrameworkElement firstVisibleElement = this.補完候補ListBox.InputHitTest(new System.Windows.Point(selectedElement.ActualWidth / 2, selectedElement.ActualHeight / 2)) as FrameworkElement;
+      int firstVisibleIndex = this.補完候補ListBox.Items.IndexOf(firstVisibleElement.DataContext);
+      int lastVisibleIndex = -1;
       int i = 0;
-      while (index2 == -1)
+      while (lastVisibleIndex == -1)
       {
-        FrameworkElement elem3 = this.補完候補ListBox.InputHitTest(new System.Windows.Point(elem.ActualWidth / 2, this.補完候補ListBox.ActualHeight - elem.ActualHeight * (2 * i + 1) / 2)) as FrameworkElement;
-        if (elem3 != null)
+        FrameworkElement lastVisibleElement = this.補完候補ListBox.InputHitTest(new System.Windows.Point(selectedElement.ActualWidth / 2, this.補完候補ListBox.ActualHeight - selectedElement.ActualHeight * (2 * i + 1) / 2)) as FrameworkElement;
+        if (lastVisibleElement != null)
         {
-          index2 = this.補完候補ListBox.Items.IndexOf(elem3.DataContext);
+          lastVisibleIndex = this.補完候補ListBox.Items.IndexOf(lastVisibleElement.DataContext);
         }
         i++;
       }
-      int pageIndex = index2 - index1;
+      int pageIndex = lastVisibleIndex - firstVisibleIndex;
       if (this.補完候補ListBox.SelectedIndex == 0)
       {
         this.補完候補ListBox.SelectedIndex = this.補完候補ListBox.Items.Count - 1;

@@ -291,7 +291,7 @@ namespace jp.torlatix.app.eden.ui
 		private void convertFontToFont(Object sender, System.Windows.Forms.ConvertEventArgs cevent) {
 			FontSetting font = cevent.Value as FontSetting;
 			AzukiControl ac = AzukiHost.Child as AzukiControl;
-			System.Drawing.Font base0 = ac.Font;
+			System.Drawing.Font converted = ac.Font;
 			System.Drawing.FontFamily family = ac.Font.FontFamily;
 			double size = ac.Font.SizeInPoints;
 			if(font != null) {
@@ -302,18 +302,18 @@ namespace jp.torlatix.app.eden.ui
 					size = font.Size.Value;
 				}
 			}
-			base0 = new System.Drawing.Font(family, (float)size, ac.Font.Style);
-			cevent.Value = base0;
+			converted = new System.Drawing.Font(family, (float)size, ac.Font.Style);
+			cevent.Value = converted;
 		}
 		private void convertFontSizeToFont(Object sender, System.Windows.Forms.ConvertEventArgs cevent) {
 			double? size = cevent.Value as double?;
 			AzukiControl ac = AzukiHost.Child as AzukiControl;
-			System.Drawing.Font base0 = ac.Font;
+			System.Drawing.Font converted = ac.Font;
 			if(size != null) {
 				System.Drawing.Font font = new System.Drawing.Font(ac.Font.FontFamily, (float)size, ac.Font.Style);
-				base0 = font;
+				converted = font;
 			}
-			cevent.Value = base0;
+			cevent.Value = converted;
 		}
 		private delegate void RefreshAzuki();
 
@@ -382,8 +382,8 @@ namespace jp.torlatix.app.eden.ui
 				return;
 			}
 			if(e.KeyChar == (char)13) { // (Keys)
-				Candidate candidype_ = 補完候補Popup.decide();
-				if(candidype_ != null) {
+				Candidate candidate = 補完候補Popup.decide();
+				if(candidate != null) {
 					e.Handled = true;
 				}
 			}
