@@ -32,8 +32,7 @@ namespace jp.torlatix.app.eden
 					sb.Append(" ");
 				sb.Append("[NULL許可:" + column.isNullable + "]");
 			}
-			string ret = sb.ToString();
-			return ret;
+			return sb.ToString();
 		}
 
 		public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)

@@ -139,8 +139,7 @@ namespace jp.torlatix.app.eden
                 if (!ParameterInputMap.ContainsKey(item))
                 {
                     var textBox = new TextBox();
-                    var current = item;
-                    var binding = new Binding("[" + current + "]");
+                    var binding = new Binding("[" + item + "]");
                     binding.Source = Result.ParameterMap;
                     textBox.SetBinding(TextBox.TextProperty, binding);
 

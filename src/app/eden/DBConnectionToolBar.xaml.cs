@@ -106,8 +106,7 @@ namespace jp.torlatix.app.eden
         {
             var current = (DBManager)value[0];
             var active = value[1] as DBManager;
-            var isChecked = ( current == active );
-            return isChecked;
+            return current == active;
         }
 
         public object[] ConvertBack(object value, Type[] targetType, object parameter, System.Globalization.CultureInfo culture)

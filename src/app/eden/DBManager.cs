@@ -1134,7 +1134,7 @@ namespace jp.torlatix.app.eden
 						fixedLength = obj as Decimal?;
 					}
 					else {
-						var objInt = (sizeColumnName != null ? dataRow[sizeColumnName] : null) as Int32?;
+						var objInt = obj as Int32?;
 						if (objInt.HasValue)
 						{
 							fixedLength = new Decimal(objInt.Value);

@@ -44,8 +44,7 @@ namespace jp.torlatix.app.eden
 
 		private void IsolationLevelButton_Click(object sender, RoutedEventArgs e)
 		{
-			Popup popup = this.IsolationLevelSliderPopup;
-			popup.IsOpen = true;
+			this.IsolationLevelSliderPopup.IsOpen = true;
 		}
 
 		private void TransactionButton_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)

@@ -23,8 +23,7 @@ namespace jp.torlatix.app.eden.converter
 				return false;
 			}
 			object parameterValue = Enum.Parse(value.GetType(), enumValue);
-			bool ret = value.Equals(parameterValue);
-			return ret;
+			return value.Equals(parameterValue);
 		}
 		
 		public object ConvertBack(object value, Type targetType,

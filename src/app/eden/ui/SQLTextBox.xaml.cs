@@ -19,7 +19,6 @@ using jp.torlatix.app.eden.complement;
 using jp.torlatix.app.eden.setting;
 using jp.torlatix.app.eden.command;
 using jp.torlatix.sql;
-using System.Windows.Threading;
 
 
 
@@ -270,8 +269,7 @@ namespace jp.torlatix.app.eden.ui
 			};
 			this.PreviewMouseDown += delegate(object sender, MouseButtonEventArgs e) {
 				if(!e.Handled && 補完候補Popup.IsOpen && e.LeftButton == MouseButtonState.Pressed) {
-					Point point = e.GetPosition(補完候補Popup);
-					point = e.GetPosition(補完候補Popup.Child);
+					Point point = e.GetPosition(補完候補Popup.Child);
 					Candidate candidate = 補完候補Popup.selectPoint(point);
 					if(candidate != null) {
 						e.Handled = true;
@@ -381,7 +379,7 @@ namespace jp.torlatix.app.eden.ui
 			if(!補完候補Popup.IsOpen) {
 				return;
 			}
-			if(e.KeyChar == (char)13) { // (Keys)
+			if(e.KeyChar == (char)System.Windows.Forms.Keys.Return) {
 				Candidate candidate = 補完候補Popup.decide();
 				if(candidate != null) {
 					e.Handled = true;
