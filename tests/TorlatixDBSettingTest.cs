@@ -87,6 +87,33 @@ namespace jp.torlatix.app.eden.tests
 			Assert.Equal(new[] { sqlFile.FullName, null }, setting.TabInfoList.Select(tab => tab.FileInfo?.FullName));
 		}
 
+		// 空の Entry は読み飛ばす
+		[Fact]
+		public void load_skips_empty_entries()
+		{
+			var info = file("Setting.xml");
+			info.Directory.Create();
+			File.WriteAllText(info.FullName, "<TorlatixDBSetting><ConnectionSettingList><ConnectionSetting ConnectFor=\"db\"><ParameterMap><Entry /><Entry><string>Dsn</string><string>db</string></Entry></ParameterMap></ConnectionSetting></ConnectionSettingList><FontMap><Entry /><Entry><FontFor>Editor</FontFor><FontSetting For=\"Editor\" Size=\"12\" /></Entry></FontMap></TorlatixDBSetting>");
+
+			setting.load(info);
+
+			Assert.Equal("db", Assert.Single(setting.ConnectionSettingList).ParameterMap["Dsn"]);
+			Assert.Equal(12, setting.FontMap[FontFor.Editor].Size);
+		}
+
+		// 一覧や選択の処理は、null や別の型の項目とも比べ、名称のない項目もハッシュする
+		[Fact]
+		public void entries_compare_with_null_other_types_and_unset_names()
+		{
+			foreach (object entry in new object[] { connection("db"), new ComplementSet() { Name = "set" }, new EKeyValuePair<string, string>("Dsn", "db"), new ConnectionInfo("db") })
+			{
+				Assert.False(entry.Equals(null));
+				Assert.False(entry.Equals("db"));
+			}
+			Assert.Equal(new ConnectionInfo("db"), new ConnectionInfo("db"));
+			Assert.Equal(new ConnectionSetting().GetHashCode(), new ConnectionSetting().GetHashCode());
+		}
+
 		[Fact]
 		public void missing_files_give_the_defaults()
 		{

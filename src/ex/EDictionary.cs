@@ -29,10 +29,6 @@ namespace jp.torlatix.ex
             {
                 if (reader.IsEmptyElement)
                 {
-                    var key = (TKey)keySerializer.Deserialize(reader);
-                    var value = (TValue)valueSerializer.Deserialize(reader);
-                    base[key] = value;
-
                     reader.ReadStartElement("Entry");
                 }
                 else

@@ -38,9 +38,6 @@ namespace jp.torlatix.ex
 			{
 				if (reader.IsEmptyElement)
 				{
-					TKey key = (TKey)keySerializer.Deserialize(reader);
-					TValue value = (TValue)valueSerializer.Deserialize(reader);
-					this[key] = value;
 					reader.ReadStartElement("Entry");
 				}
 				else
@@ -146,8 +143,8 @@ namespace jp.torlatix.ex
 			{
 				return true;
 			}
-			EKeyValuePair<TKey, TValue> other = (EKeyValuePair<TKey, TValue>)obj;
-			if (this.Key.Equals(other.Key))
+			EKeyValuePair<TKey, TValue> other = obj as EKeyValuePair<TKey, TValue>;
+			if (other != null && this.Key.Equals(other.Key))
 			{
 				return true;
 			}

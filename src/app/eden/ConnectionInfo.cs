@@ -17,6 +17,7 @@ namespace jp.torlatix.app.eden
         public ConnectionInfo()
         {
             this.ConnectFor = "";
+            this.ParameterMap = new Dictionary<string, string>();
         }
         public ConnectionInfo(string ConnectFor) : this()
         {

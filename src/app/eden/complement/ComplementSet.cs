@@ -50,8 +50,8 @@ namespace jp.torlatix.app.eden.complement
 		{
 			if (this == obj)
 				return true;
-			var ins = (ComplementSet)obj;
-			if (Name == ins.Name)
+			var ins = obj as ComplementSet;
+			if (ins != null && Name == ins.Name)
 				return true;
 			return false;
 		}

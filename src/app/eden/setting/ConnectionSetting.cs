@@ -100,8 +100,8 @@ namespace jp.torlatix.app.eden.setting
 			{
 				return true;
 			}
-			ConnectionSetting other = (ConnectionSetting)obj;
-			if (this.ConnectFor == other.ConnectFor)
+			ConnectionSetting other = obj as ConnectionSetting;
+			if (other != null && this.ConnectFor == other.ConnectFor)
 			{
 				return true;
 			}
@@ -115,7 +115,7 @@ namespace jp.torlatix.app.eden.setting
 		/// <returns>ハッシュ値を返却します。</returns>
 		public override int GetHashCode()
 		{
-			return (this.ConnectFor.GetHashCode());
+			return ((this.ConnectFor ?? "").GetHashCode());
 		}
 
 
