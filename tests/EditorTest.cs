@@ -54,6 +54,14 @@ namespace jp.torlatix.app.eden.tests
 			Assert.Equal("FROM x selection", doc.Text);
 			Assert.Equal(doc.Text.Length, doc.CaretIndex);
 			Assert.Equal(new[] { "selection", "users" }, setting.ComplementHistoryCandidateList.Select(c => c.Word));
+
+			// 履歴は500件まで
+			for (int i = setting.ComplementHistoryCandidateList.Count; i < 500; i++)
+			{
+				setting.ComplementHistoryCandidateList.AddLast(new Candidate() { Word = "word" + i, Type = "Table" });
+			}
+			complement.reflectComplement(new Candidate() { Word = "SELECT", Type = "SQL" });
+			Assert.Equal(500, setting.ComplementHistoryCandidateList.Count);
 		}
 
 		[Fact]

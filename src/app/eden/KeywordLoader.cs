@@ -48,7 +48,9 @@ namespace jp.torlatix.app.eden {
     }
 
     private void load(Stream stream) {
-      load(new XmlTextReader(stream));
+      using (var Reader = new XmlTextReader(stream)) {
+        load(Reader);
+      }
     }
 
     private void load(TextReader reader) {

@@ -290,7 +290,7 @@ namespace jp.torlatix.app.eden.azuki
 			{
 				SelectHistoryList.Remove(selected);
 			}
-			while(SelectHistoryList.Count > 500)
+			while(SelectHistoryList.Count >= 500)
 			{
 				SelectHistoryList.RemoveLast();
 			}
