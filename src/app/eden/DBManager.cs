@@ -1258,10 +1258,11 @@ namespace jp.torlatix.app.eden
 					currentTrans = message.Result;
 				}
 
+				DbDataReader r = null;
 				try
 				{
 					cmd.Transaction = currentTrans;
-					DbDataReader r = cmd.ExecuteReader();
+					r = cmd.ExecuteReader();
 					bool selected = r.RecordsAffected == RecordsAffected_SELECT;
 					if (!selected || Product == "MySQL")
 					{
@@ -1319,6 +1320,10 @@ namespace jp.torlatix.app.eden
 					try
 					{
 						this.Transaction = null;
+						if (r != null)
+						{
+							r.Close();
+						}
 						currentTrans.Rollback();
 					}
 					catch (Exception)

@@ -11,8 +11,7 @@ namespace jp.torlatix.app.eden
 			set { SetValue(TextProperty, value); }
 		}
 
-		private static string FullPackageClassName = "jp.torlatix.app.db.SQLResultTextBlock";
 		public static readonly DependencyProperty TextProperty
-			= DependencyProperty.Register(FullPackageClassName, typeof(string), typeof(SQLResultTextBlock));
+			= DependencyProperty.Register("Text", typeof(string), typeof(SQLResultTextBlock));
 	}
 }

@@ -100,6 +100,10 @@ namespace jp.torlatix.app.eden.ui
         private void Remove_Click( object sender, RoutedEventArgs e)
         {
 			BindingList<ComplementSet> list = TorlatixDBSetting.getInstance().ComplementSetting.RotateSetList;
+			if ( this.補完セットリスト.SelectedItem == null)
+			{
+				return;
+			}
 
 			int index = this.補完セットリスト.SelectedIndex;
 			if ( index > list.Count - 2)

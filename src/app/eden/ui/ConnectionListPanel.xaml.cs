@@ -56,6 +56,9 @@ namespace jp.torlatix.app.eden.ui {
     private void MoveUp_Click(object sender, RoutedEventArgs e) {
       BindingList<ConnectionSetting> List = TorlatixDBSetting.getInstance().ConnectionSettingList;
       ConnectionSetting Source = (ConnectionSetting)接続リスト.SelectedItem;
+      if (Source == null) {
+        return;
+      }
       int NewIndex = 接続リスト.SelectedIndex - 1;
       if (NewIndex < 0) {
         NewIndex = 0;
@@ -68,6 +71,9 @@ namespace jp.torlatix.app.eden.ui {
     private void MoveDown_Click(object sender, RoutedEventArgs e) {
       BindingList<ConnectionSetting> List = TorlatixDBSetting.getInstance().ConnectionSettingList;
       ConnectionSetting Source = (ConnectionSetting)接続リスト.SelectedItem;
+      if (Source == null) {
+        return;
+      }
       int NewIndex = 接続リスト.SelectedIndex + 1;
       if (NewIndex > List.Count - 1) {
         NewIndex = List.Count - 1;
@@ -79,6 +85,9 @@ namespace jp.torlatix.app.eden.ui {
 
     private void Remove_Click(object sender, RoutedEventArgs e) {
       BindingList<ConnectionSetting> List = TorlatixDBSetting.getInstance().ConnectionSettingList;
+      if (接続リスト.SelectedItem == null) {
+        return;
+      }
       int NewIndex = 接続リスト.SelectedIndex;
       if (NewIndex > List.Count - 2) {
         NewIndex = List.Count - 2;
